@@ -29,16 +29,16 @@ namespace MapSim.Computations
 
 			for (int i = 0; i < integrated.Length; i++)
 			{
-				CodeExpression field = Build(new SyntacticNode { Symbol = integrated[i].GetFullName() });
+				CodeExpression field = new CodeFieldReferenceExpression(null, integrated[i].GetFullName());
 				CodeExpression rate = new CodeArrayIndexerExpression(new CodeVariableReferenceExpression("rates"), new CodePrimitiveExpression(i));
 
 				integrate.Statements.Add(new CodeAssignStatement(field, new CodeBinaryOperatorExpression(field, CodeBinaryOperatorType.Add,
-					new CodeBinaryOperatorExpression(Build(new SyntacticNode { Symbol = "dt" }), CodeBinaryOperatorType.Multiply, rate))));
+					new CodeBinaryOperatorExpression(new CodeFieldReferenceExpression(null, "dt"), CodeBinaryOperatorType.Multiply, rate))));
 			}
 
 			foreach (CompUnit unit in domain.Trace)
 			{
-				CodeAssignStatement assign = new CodeAssignStatement(Build(new SyntacticNode { Symbol = unit.GetFullName() }), Build(unit.Expression));
+				CodeAssignStatement assign = new CodeAssignStatement(new CodeFieldReferenceExpression(null, unit.GetFullName()), Build(unit.Expression));
 
 				type.Members.Add(new CodeMemberField(typeof(double), unit.GetFullName()) { Attributes = MemberAttributes.Public });
 				initialize.Statements.Add(assign);

@@ -33,7 +33,7 @@ namespace MapSim.Syntacsis
 				return Symbol;
 
 			if (char.IsLetter(Symbol[0]))
-				return Symbol + "(" + string.Join(", ", (object[])Items) + ")";
+				return Symbol + "(" + string.Join(", ", Items) + ")";
 
 			return Items.Length == 1 ? Symbol + Items[0] : "(" + Items[0] + " " + Symbol + " " + Items[1] + ")";
 		}
