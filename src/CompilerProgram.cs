@@ -239,7 +239,7 @@ namespace MapSim.Programs
 		{
 			// A null output sends results to stdout. A file target is overwritten rather than
 			// appended, and UTF8Encoding(true) writes a byte order mark at its start.
-			return output == null ? System.Console.Out : (TextWriter)new StreamWriter(output, false, new UTF8Encoding(true));
+			return output == null ? System.Console.Out : new StreamWriter(output, false, new UTF8Encoding(true));
 		}
 		
 		/// <summary>
